@@ -1,6 +1,6 @@
 using Solrovan;
 using Solrovan.AirSchedule;
-using Solrovan.SolrovanEnvironment;
+using static Solrovan.SolrovanEnvironment;
 using RemoteIssueCreator.ObjectModel;
 using System;
 using System.Linq;
