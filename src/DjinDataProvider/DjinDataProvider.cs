@@ -183,7 +183,7 @@ namespace RemoteIssueCreator.DjinDataProvider
 			}
 
 			settingsNode.SetValue($@"user_infos\{currentUserLogin}\login", login);
-			settingsNode.SetValue($@"user_infos\{currentUserLogin}\password", string.IsNullOrEmpty(password) ? string.Empty : SecurityLogic.EncryptString(password, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER"));
+			settingsNode.SetValue($@"user_infos\{currentUserLogin}\password", string.IsNullOrEmpty(password) ? string.Empty : SecurityLogic.EncryptString(password, SecurityLogic.ClientKey, SecurityLogic.ClientIv));
 		}
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace RemoteIssueCreator.DjinDataProvider
 				return new Tuple<string, string>(login, null);
 			}
 			else
-				return new Tuple<string, string>(login, SecurityLogic.DecryptString(password, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER"));
+				return new Tuple<string, string>(login, SecurityLogic.DecryptString(password, SecurityLogic.ClientKey, SecurityLogic.ClientIv));
 		}
 
 		private static Dictionary<string, string> GetFilesFromPathes(IEnumerable<string> file_pathes, int file_path_level)

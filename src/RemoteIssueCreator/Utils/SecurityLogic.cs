@@ -7,8 +7,8 @@ namespace RemoteIssueCreator.Utils
 {
   internal static class SecurityLogic
   {
-    public const string ClientKey = "CLIENT_KEY_PLACEHOLDER";
-    public const string ClientIv = "CLIENT_IV_PLACEHOLDER";
+    public const string ClientKey = "eLwIzmrUgqOa7XGC4qBRANlikHEsTmF2COzuWM4n74w=";
+    public const string ClientIv = "DQG8lzSR+0ZSTQaCzQ2Muin4HjpVEEpUu5oFUuIRX8Y=";
 
     public static byte[] XorIt(byte[] key, byte[] input)
     {
