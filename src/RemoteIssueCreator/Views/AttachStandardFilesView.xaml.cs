@@ -17,7 +17,7 @@ namespace RemoteIssueCreator.Views
 
         private void SchedulesListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var list = sender as ListView;
+            var list = sender as DataGrid;
             if (list == null)
                 return;
             list.SelectedIndex = -1;

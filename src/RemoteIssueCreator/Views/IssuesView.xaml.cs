@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using RemoteIssueCreator.ViewModels;
 using RemoteIssueCreator.DjinDataProvider;
@@ -20,9 +21,9 @@ namespace RemoteIssueCreator.Views
         {
             if (!(DataContext is IssuesViewModel view_model))
                 return;
-            if (!view_model.AddCommentCommand.CanExecute(sender))
+            if (!view_model.AddCommentCommand.CanExecute(((DataGridRow)sender).Item))
                 return; ;
-            view_model.AddCommentCommand.Execute(sender);
+            view_model.AddCommentCommand.Execute(((DataGridRow)sender).Item);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace RemoteIssueCreator.Views
 
         private void AttachedFilesListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!(sender is ListView list))
+            if (!(sender is DataGrid list))
                 return;
             if (list.SelectedItem == null && list.Items.Count > 0)
                 list.SelectedIndex = 0;
