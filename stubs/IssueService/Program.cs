@@ -13,7 +13,8 @@ builder.Services.Configure<FormOptions>(options => options.MultipartBodyLengthLi
 builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
 var app = builder.Build();
 
-var users = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "users.json")))!;
+var users = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "users.json")),
+    new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip })!;
 var attachments_folder = app.Configuration["AttachmentsFolder"] ?? Path.Combine(Path.GetTempPath(), "IssueService");
 var issues = new List<Issue>();
 

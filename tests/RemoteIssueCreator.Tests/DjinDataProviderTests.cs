@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using RemoteIssueCreator.DjinDataProvider;
 using RemoteIssueCreator.ObjectModel;
 using Xunit;
 
@@ -48,6 +49,19 @@ namespace RemoteIssueCreator.Tests
                 settings.Keys.OrderBy(x => x));
             Assert.Equal(_host.PathOf("System/devices/card.cfg"), settings["system\\" + Path.Combine("devices", "card.cfg")]);
             Assert.Equal(_host.PathOf("ShPar.ini"), settings[@"root\ShPar.ini"]);
+        }
+
+        [Fact]
+        public void MissingDumpsFolderAndShParGiveNothing()
+        {
+            Directory.Delete(_host.PathOf("Dumps"), true);
+            File.Delete(_host.PathOf("ShPar.ini"));
+            var provider = new DjinDataProvider.DjinDataProvider(DjinDataProviderSettingsFactory.BuildStandardSettings(() => _host.SettingsNode));
+
+            Assert.False(provider.CanGetDumps);
+            Assert.True(provider.CanGetDebugLogs);
+            Assert.Empty(provider.GetDumps(HostFolder.Day1));
+            Assert.DoesNotContain(@"root\ShPar.ini", provider.GetSettings().Keys);
         }
 
         [Fact]

@@ -85,6 +85,8 @@ namespace RemoteIssueCreator.Tests
         {
             var file_path = Path.GetTempFileName();
             File.WriteAllText(file_path, "archived settings");
+            Assert.False(_manager.TryWriteNewIssue(new IssueMessage { Title = "Before sign-in" }));
+            Assert.Empty(_service.Requests);
             SignIn();
 
             var sent = _manager.TryWriteNewIssue(new IssueMessage
@@ -107,6 +109,9 @@ namespace RemoteIssueCreator.Tests
             var message = JObject.Parse(parts["message"].Content);
             Assert.Equal((7, "#7 - Crash", "Again"), ((int)message["Id"], (string)message["Title"], (string)message["Body"]));
             Assert.Equal(("Settings.zip", "archived settings"), (parts[file_path].FileName, parts[file_path].Content));
+
+            _service.Answer = path => (500, "");
+            Assert.False(_manager.TryWriteNewIssue(new IssueMessage { Title = "Refused" }));
             File.Delete(file_path);
         }
 
