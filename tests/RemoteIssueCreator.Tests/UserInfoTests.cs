@@ -12,7 +12,7 @@ namespace RemoteIssueCreator.Tests
         public void Dispose() => _host.Dispose();
 
         [Fact]
-        public void SavedLoginAndPasswordReadBackWhileThePasswordIsStoredEncrypted()
+        public void SavedLoginAndPasswordReadBackWhileThePasswordIsStoredEncryptedAnewEachTime()
         {
             _host.Provider.SaveUserInfo("ivanov", "s3cret pass");
 
@@ -20,6 +20,11 @@ namespace RemoteIssueCreator.Tests
             var stored = Assert.IsType<string>(_host.SettingsNode.GetValue(PasswordPath));
             Assert.NotEmpty(stored);
             Assert.DoesNotContain("s3cret", stored);
+
+            _host.Provider.SaveUserInfo("ivanov", "s3cret pass");
+
+            Assert.NotEqual(stored, _host.SettingsNode.GetValue(PasswordPath));
+            Assert.Equal(Tuple.Create("ivanov", "s3cret pass"), _host.Provider.GetUserInfo());
         }
 
         [Fact]

@@ -7,6 +7,8 @@ namespace RemoteIssueCreator.Utils
 {
   internal static class SecurityLogic
   {
+    // EncryptString and DecryptString also protect the text with the Windows user's key (DPAPI),
+    // so these built-in values alone don't decrypt stored data.
     public const string ClientKey = "eLwIzmrUgqOa7XGC4qBRANlikHEsTmF2COzuWM4n74w=";
     public const string ClientIv = "DQG8lzSR+0ZSTQaCzQ2Muin4HjpVEEpUu5oFUuIRX8Y=";
 
@@ -22,7 +24,7 @@ namespace RemoteIssueCreator.Utils
 
     public static string EncryptString(string text, string key, string iv)
     {
-      return Convert.ToBase64String(EncryptStream(new MemoryStream(Encoding.UTF8.GetBytes(text)), Convert.FromBase64String(key), Convert.FromBase64String(iv)));
+      return Convert.ToBase64String(ProtectedData.Protect(EncryptStream(new MemoryStream(Encoding.UTF8.GetBytes(text)), Convert.FromBase64String(key), Convert.FromBase64String(iv)), null, DataProtectionScope.CurrentUser));
     }
 
     public static byte[] EncryptStream(Stream stream, byte[] key, byte[] iv)
@@ -117,7 +119,7 @@ namespace RemoteIssueCreator.Utils
         var decryptor = rijAlg.CreateDecryptor(rijAlg.Key, rijAlg.IV);
 
         // Create the streams used for decryption.
-        using (var msDecrypt = new MemoryStream(Convert.FromBase64String(cipher_text)))
+        using (var msDecrypt = new MemoryStream(ProtectedData.Unprotect(Convert.FromBase64String(cipher_text), null, DataProtectionScope.CurrentUser)))
         using (var csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
         using (var srDecrypt = new StreamReader(csDecrypt))
           return srDecrypt.ReadToEnd();
