@@ -1,5 +1,5 @@
 // Stand-in for the remote issue service (the maker's, in front of Redmine) that RemoteIssueCreator talks
-// to; see README.md. It answers what src/Manager/RemoteIssueManager.cs sends and reads. Users and their
+// to; see README.md. It answers what src/IssueManager/RemoteIssueManager.cs sends and reads. Users and their
 // passwords come from users.json; issues live in memory while it runs; received files are saved in the
 // folder that the setting AttachmentsFolder names (by default one under the temp folder).
 using System.Net;
