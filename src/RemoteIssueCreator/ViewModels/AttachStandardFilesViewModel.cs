@@ -60,9 +60,9 @@ namespace RemoteIssueCreator.ViewModels
                     }
 
                     var selected_schedules = Schedules.Where(x => x.IsSelected).ToList();
-                    foreach (var (project_name, json) in _djinDataProvider.GetSchedules(date, selected_schedules))
-                        AttachedFiles.Add(new AttachmentInfo(string.Format(Properties.Resources.AnyScheduleOnDate, project_name, date_str),
-                            string.Format(Properties.Resources.AnyScheduleOnDateZip, project_name, date_str), json));
+                    foreach (var (schedule_name, schedule_files) in _djinDataProvider.GetSchedules(date, selected_schedules))
+                        AttachedFiles.Add(new AttachmentInfo(string.Format(Properties.Resources.AnyScheduleOnDate, schedule_name, date_str),
+                            string.Format(Properties.Resources.AnyScheduleOnDateZip, schedule_name, date_str), schedule_files));
                 }
 
                 CurrentWindow.DialogResult = true;

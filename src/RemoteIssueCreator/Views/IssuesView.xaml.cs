@@ -17,7 +17,7 @@ namespace RemoteIssueCreator.Views
             WindowsHelper.CloseWindowByEscape(this);
         }
 
-        private void BroadcastRow_DoubleClick(object sender, MouseButtonEventArgs e)
+        private void IssueRow_DoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (!(DataContext is IssuesViewModel view_model))
                 return;

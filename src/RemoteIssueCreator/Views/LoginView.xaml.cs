@@ -26,11 +26,11 @@ namespace RemoteIssueCreator.Views
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            if (!(DataContext is LoginViewModel view))
+            if (!(DataContext is LoginViewModel view_model))
                 return;
-            view.GetPasswordUnsecure = GetPasswordUnsecure;
+            view_model.GetPasswordUnsecure = GetPasswordUnsecure;
 
-            if (string.IsNullOrEmpty(view.LoginText))
+            if (string.IsNullOrEmpty(view_model.LoginText))
                 LoginTextBox.Focus();
             else
                 FormPasswordBox.Focus();
