@@ -246,7 +246,7 @@ namespace RemoteIssueCreator.DjinDataProvider
 
 			for (int i = 0; i < file_path_level; i++)
 			{
-				tmpPath = Path.GetFullPath(Path.Combine(tmpPath, $"..")); 
+				tmpPath = Path.GetFullPath(Path.Combine(tmpPath, "..")); 
 			}
 
 			return Path.Combine(file_path.Replace(tmpPath, ""), str_name);

@@ -14,6 +14,6 @@ namespace RemoteIssueCreator
             DebugLog = new D2LogStream(debug_log_impl, "RemoteIssueCreator");
         }
 
-        public static D2LogStream? DebugLog { get; }
+        public static D2LogStream DebugLog { get; }
     }
 }

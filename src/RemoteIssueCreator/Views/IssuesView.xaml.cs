@@ -22,7 +22,7 @@ namespace RemoteIssueCreator.Views
             if (!(DataContext is IssuesViewModel view_model))
                 return;
             if (!view_model.AddCommentCommand.CanExecute(((DataGridRow)sender).Item))
-                return; ;
+                return;
             view_model.AddCommentCommand.Execute(((DataGridRow)sender).Item);
         }
     }

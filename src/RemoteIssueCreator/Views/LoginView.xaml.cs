@@ -36,6 +36,6 @@ namespace RemoteIssueCreator.Views
                 FormPasswordBox.Focus();
         }
 
-        private string? GetPasswordUnsecure() => FormPasswordBox.Password;
+        private string GetPasswordUnsecure() => FormPasswordBox.Password;
     }
 }
